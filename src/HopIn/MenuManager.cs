@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace HopIn
+{
+    public class MenuManager : PersistentSingleton<MenuManager>
+    {
+        public GameObject tapToJump;
+    }
+}
