@@ -135,7 +135,7 @@ namespace HopIn.Example
         {
             Vector3 p = ball.transform.position;
             float tilt = ball.transform.eulerAngles.z;
-            return FormattableString.Invariant($"ball x={p.x:0.00} y={p.y:0.00} tilt={(tilt > 180 ? tilt - 360 : tilt):0} ")
+            return FormattableString.Invariant($"ball x={p.x:0.00;-0.00;0.00} y={p.y:0.00;-0.00;0.00} tilt={(tilt > 180 ? tilt - 360 : tilt):0} ")
                 + (ball.GetComponent<SpriteRenderer>().enabled ? "shown" : "hidden")
                 + $" gameover={GameManager.instance.IsGameOver} prompt={prompt.activeSelf}"
                 + $" hurt={hurt.GetComponent<SpriteRenderer>().enabled} clouds={Xs(background.clouds)} mountains={Xs(background.mountains)}";
