@@ -46,7 +46,7 @@ public class PersistentSingleton<T> : MonoBehaviour where T : Component
         {
             _instance = this as T;
         }
-        else
+        else if (_instance != this)
         {
             // The first instance wins; later copies destroy their whole GameObject, including any
             // other components on it.

@@ -164,6 +164,11 @@ namespace HopIn.Tests
             Assert.True(copy.gameObject == null);
             Assert.Same(first, MenuManager.Instance);
             Engine.Clear();
+            var early = new GameObject("Early").AddComponent<MenuManager>();
+            Assert.Same(early, MenuManager.Instance);
+            Engine.Step(Scene.Frame);
+            Assert.True(early.gameObject != null);
+            Engine.Clear();
             Assert.Equal(HideFlags.HideAndDontSave, MenuManager.Instance.gameObject.hideFlags);
         }
     }
