@@ -100,7 +100,7 @@ namespace HopIn
 
                 //PlayerPos-first.x
                 float delta = Mathf.Abs(gameManager.Player.transform.position.x - first.position.x);
-                if (delta > xOffset * 1)
+                if (delta > xOffset)
                 {
                     Transform last = lastAndFirst[1];
                     first.position = new Vector3(last.position.x + xOffset, first.position.y, first.position.z);
